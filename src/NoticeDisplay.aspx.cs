@@ -1192,7 +1192,7 @@ public partial class NoticeDisplay : FT.BasePage
             objRejectNotice.AcceptOrRejectStatus = 0;
             objRejectNotice.ClientIPAddress = hidClientIP.Value.ToString();
             objRejectNotice.FromProduct = nProductId;
-            objRejectNotice.SaveNoticeStatusDetails();
+            objResp = objRejectNotice.SaveNoticeStatusDetails();
             if (IsMobileRequest && hidAcceptOrReject.Value == "1")
             {
                 Page.Response.Redirect("../logout.aspx", true);
