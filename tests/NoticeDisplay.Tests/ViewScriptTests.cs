@@ -6,7 +6,8 @@ using Xunit;
 
 namespace NoticeDisplay.Tests
 {
-    // The page's own script, in headless Chromium: the page is opened by another window of the site, as the products open it.
+    // The page's own script, in headless Chromium: the page is opened by another window on the site's origin
+    // (its 404 page), as the products open it.
     public class ViewScriptTests
     {
         [Fact]
