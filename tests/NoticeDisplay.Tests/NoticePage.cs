@@ -75,7 +75,8 @@ namespace NoticeDisplay.Tests
 
         public string Value(string id)
         {
-            return Tag(id) == null ? null : Attribute(Tag(id), "value");
+            string tag = Tag(id);
+            return tag == null ? null : Attribute(tag, "value");
         }
 
         public string Text(string id)
