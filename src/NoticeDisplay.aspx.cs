@@ -249,6 +249,7 @@ public partial class NoticeDisplay : FT.BasePage
             if (ViewState["AllNotices"] != null)
             {
                 objResp.ResponseDataset = (DataSet)ViewState["AllNotices"];
+                objResp.ResponseStatus = true;
             }
             else
             {
@@ -458,7 +459,7 @@ public partial class NoticeDisplay : FT.BasePage
                         {
                             if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && Convert.ToString(ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"]) == "ON")
                             {
-                                Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(ViewState["Data"].ToString()) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser.UserCode) + "');</script>");
+                                Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(Convert.ToString(ViewState["Data"])) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser?.UserCode) + "');</script>");
                             }
                             else
                             {
@@ -490,7 +491,7 @@ public partial class NoticeDisplay : FT.BasePage
                     {
                         if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && Convert.ToString(ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"]) == "ON")
                         {
-                            Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(ViewState["Data"].ToString()) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser.UserCode) + "');</script>");
+                            Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(Convert.ToString(ViewState["Data"])) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser?.UserCode) + "');</script>");
                         }
                         else
                         {
@@ -559,6 +560,7 @@ public partial class NoticeDisplay : FT.BasePage
             if (ViewState["AllNotices"] != null)
             {
                 objResp.ResponseDataset = (DataSet)ViewState["AllNotices"];
+                objResp.ResponseStatus = true;
             }
             else
             {
@@ -691,7 +693,7 @@ public partial class NoticeDisplay : FT.BasePage
                     {
                         if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && Convert.ToString(ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"]) == "ON")
                         {
-                            Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(ViewState["Data"].ToString()) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser.UserCode) + "');</script>");
+                            Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(Convert.ToString(ViewState["Data"])) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser?.UserCode) + "');</script>");
                         }
                         else
                         {
@@ -720,7 +722,7 @@ public partial class NoticeDisplay : FT.BasePage
                 {
                     if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && Convert.ToString(ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"]) == "ON")
                     {
-                        Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(ViewState["Data"].ToString()) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser.UserCode) + "');</script>");
+                        Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(Convert.ToString(ViewState["Data"])) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser?.UserCode) + "');</script>");
                     }
                     else
                     {
@@ -1029,6 +1031,11 @@ public partial class NoticeDisplay : FT.BasePage
                 strClientIPAddress: Utility.GetClientIpAddress(Page));
 
             string strMessageSent = objResp.Messages[0];
+            if (!objResp.ResponseStatus)
+            {
+                Page.ClientScript.RegisterStartupScript(GetType(), "NoticeDisplay.aspx", "alert('" + HttpUtility.JavaScriptStringEncode(strMessageSent) + "');", true);
+                return;
+            }
 
             var obj = new
             {
@@ -1192,7 +1199,7 @@ public partial class NoticeDisplay : FT.BasePage
             objRejectNotice.AcceptOrRejectStatus = 0;
             objRejectNotice.ClientIPAddress = hidClientIP.Value.ToString();
             objRejectNotice.FromProduct = nProductId;
-            objResp = objRejectNotice.SaveNoticeStatusDetails();
+            objRejectNotice.SaveNoticeStatusDetails();
             if (IsMobileRequest && hidAcceptOrReject.Value == "1")
             {
                 Page.Response.Redirect("../logout.aspx", true);
