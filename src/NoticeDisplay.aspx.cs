@@ -40,15 +40,6 @@ public partial class NoticeDisplay : FT.BasePage
     protected string strCSS = string.Empty;
     NameValueCollection nvQS = new NameValueCollection();
     protected bool IsMobileRequest;
-    protected System.Web.Profile.DefaultProfile Profile
-    {
-        get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; }
-    }
-    protected ASP.global_asax ApplicationInstance
-    {
-        get { return (ASP.global_asax)this.Context.ApplicationInstance; }
-    }
-
 
     protected string strProduct = string.Empty;
     protected string strTheme = string.Empty;
