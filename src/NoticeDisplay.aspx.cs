@@ -12,7 +12,6 @@ using System.Collections.Specialized;
 using FT;
 using FT.TradingBL;
 using FT.GenericBL;
-using System.Configuration;
 using FT.Constant;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json;
