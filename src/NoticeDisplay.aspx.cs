@@ -388,7 +388,7 @@ public partial class NoticeDisplay : FT.BasePage
                         ViewState["NoticeIDList"] = strNoticeID;
                         ViewState["NoticeTitleList"] = strNoticeTitle;
                         ViewState["ActionOnRejectedList"] = strActionOnRejectedList;
-                        ViewState["NoticeTShowChkBoxListitleList"] = strShowChkBoxList;
+                        ViewState["ShowChkBoxList"] = strShowChkBoxList;
                         ViewState["ChkBoxLabelList"] = strChkBoxLabelList;
                         ViewState["LogOffMessageList"] = strLogOffMessageList;
                         ViewState["NoticeId"] = strNoticeIDArray[0];
@@ -763,7 +763,7 @@ public partial class NoticeDisplay : FT.BasePage
         string strNoticeID = Convert.ToString(ViewState["NoticeIDList"]);
         string strNoticeTitle = Convert.ToString(ViewState["NoticeTitleList"]);
         string strActionOnRejectedList = Convert.ToString(ViewState["ActionOnRejectedList"]);
-        string strShowChkBoxList = Convert.ToString(ViewState["NoticeTShowChkBoxListitleList"]);
+        string strShowChkBoxList = Convert.ToString(ViewState["ShowChkBoxList"]);
         string strChkBoxLabelList = Convert.ToString(ViewState["ChkBoxLabelList"]);
         string strLogOffMessageList = Convert.ToString(ViewState["LogOffMessageList"]);
 
