@@ -79,13 +79,13 @@ public partial class NoticeDisplay : FT.BasePage
         {
             if (Request.QueryString.Count > 0)
             {
-                string strType = Convert.ToString(Request.QueryString["type"]);
+                string strType = Request.QueryString["type"];
 
                 if (strType != null && (strType == "1" || strType == "2"))
                 {
                     if (Request.QueryString["enct"] != null)
                     {
-                        string strQueryParam = Convert.ToString(Request.QueryString["enct"]);
+                        string strQueryParam = Request.QueryString["enct"];
                         if (strType == "1")
                         {
                             string DecodedString = string.Empty;
@@ -93,7 +93,7 @@ public partial class NoticeDisplay : FT.BasePage
                             try
                             {
                                 // PT00-1438 - No need of decryption, to keep the data same how it is sent via ProductEntry
-                                data = Convert.FromBase64String(Convert.ToString(Request.QueryString["enct"]));
+                                data = Convert.FromBase64String(strQueryParam);
                             }
                             catch
                             { }
@@ -122,29 +122,29 @@ public partial class NoticeDisplay : FT.BasePage
                 {
                     if (nvQS["UserId"] != null)
                     {
-                        strUserID = Convert.ToString(nvQS["UserId"]).Trim();
+                        strUserID = nvQS["UserId"].Trim();
                     }
                     if (nvQS["GroupId"] != null)
                     {
-                        strGroupId = Convert.ToString(nvQS["GroupId"]).Trim();
+                        strGroupId = nvQS["GroupId"].Trim();
                     }
                     if (nvQS["SegmentAllowed"] != null && nvQS["SegmentAllowed"] != "")
                     {
-                        int.TryParse(Convert.ToString(nvQS["SegmentAllowed"]).Trim(), out intSegmentAllowed);
+                        int.TryParse(nvQS["SegmentAllowed"].Trim(), out intSegmentAllowed);
                     }
 
                     if (nvQS["LoginType"] != null)
                     {
-                        sLoginType = Convert.ToString(nvQS["LoginType"].Trim());
+                        sLoginType = nvQS["LoginType"].Trim();
                     }
 
                     if (nvQS["Product"] != null)
                     {
-                        strProduct = Convert.ToString(nvQS["Product"].Trim());
+                        strProduct = nvQS["Product"].Trim();
                     }
                     if (nvQS["Theme"] != null)
                     {
-                        strTheme = Convert.ToString(nvQS["Theme"]).Trim();
+                        strTheme = nvQS["Theme"].Trim();
                     }
 
                     if (strProduct.ToUpper() == "WAVE2" || strProduct.ToUpper() == "WAVE")
@@ -200,12 +200,12 @@ public partial class NoticeDisplay : FT.BasePage
             {
                 if (Request.QueryString["UserId"] != null)
                 {
-                    strUserID = Convert.ToString(Request.QueryString["UserId"]).Trim();
+                    strUserID = Request.QueryString["UserId"].Trim();
                 }
 
                 if (Request.QueryString["GroupId"] != null)
                 {
-                    strGroupId = Convert.ToString(Request.QueryString["GroupId"]).Trim();
+                    strGroupId = Request.QueryString["GroupId"].Trim();
                 }
             }
             else
@@ -216,7 +216,7 @@ public partial class NoticeDisplay : FT.BasePage
 
             if (Request.QueryString["Data"] != null)
             {
-                strQueryParams = Request.QueryString["Data"].ToString();
+                strQueryParams = Request.QueryString["Data"];
                 ViewState["Data"] = strQueryParams;
                 objAddendum.ActionOnRejectType = Constants.AddendumNotice_ActionOnRejectType.WithOutModification;
             }
@@ -447,7 +447,7 @@ public partial class NoticeDisplay : FT.BasePage
                         Page.ClientScript.RegisterStartupScript(GetType(), "NoticeDisplay.aspx", "sendResponse();", true);
                         if (!IsMobileRequest)
                         {
-                            if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && Convert.ToString(ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"]) == "ON")
+                            if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"] == "ON")
                             {
                                 Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(Convert.ToString(ViewState["Data"])) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser?.UserCode) + "');</script>");
                             }
@@ -479,7 +479,7 @@ public partial class NoticeDisplay : FT.BasePage
                     Page.ClientScript.RegisterStartupScript(GetType(), "NoticeDisplay.aspx", "sendResponse();", true);
                     if (!IsMobileRequest)
                     {
-                        if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && Convert.ToString(ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"]) == "ON")
+                        if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"] == "ON")
                         {
                             Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(Convert.ToString(ViewState["Data"])) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser?.UserCode) + "');</script>");
                         }
@@ -511,12 +511,12 @@ public partial class NoticeDisplay : FT.BasePage
             {
                 if (Request.QueryString["UserId"] != null)
                 {
-                    strUserID = Convert.ToString(Request.QueryString["UserId"]).Trim();
+                    strUserID = Request.QueryString["UserId"].Trim();
                 }
 
                 if (Request.QueryString["GroupId"] != null)
                 {
-                    strGroupId = Convert.ToString(Request.QueryString["GroupId"]).Trim();
+                    strGroupId = Request.QueryString["GroupId"].Trim();
                 }
             }
             else
@@ -527,7 +527,7 @@ public partial class NoticeDisplay : FT.BasePage
 
             if (Request.QueryString["Data"] != null)
             {
-                strQueryParams = Request.QueryString["Data"].ToString();
+                strQueryParams = Request.QueryString["Data"];
                 ViewState["Data"] = strQueryParams;
                 objAddendum.ActionOnRejectType = Constants.AddendumNotice_ActionOnRejectType.WithOutModification;
             }
@@ -681,7 +681,7 @@ public partial class NoticeDisplay : FT.BasePage
                     Page.ClientScript.RegisterStartupScript(GetType(), "NoticeDisplay.aspx", "sendResponse();", true);
                     if (!IsMobileRequest)
                     {
-                        if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && Convert.ToString(ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"]) == "ON")
+                        if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"] == "ON")
                         {
                             Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(Convert.ToString(ViewState["Data"])) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser?.UserCode) + "');</script>");
                         }
@@ -710,7 +710,7 @@ public partial class NoticeDisplay : FT.BasePage
                 Page.ClientScript.RegisterStartupScript(GetType(), "NoticeDisplay.aspx", "sendResponse();", true);
                 if (!IsMobileRequest)
                 {
-                    if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && Convert.ToString(ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"]) == "ON")
+                    if (ConfigManager.ADDENDUM_NOTICE_DISPLAY_FLAG == "ON" && ConfigurationManager.AppSettings["ADDENDUM_NOTICE_POPDISPLAY_FLAG"] == "ON")
                     {
                         Response.Write("<script>window.location.replace('../Trading/NetNet.aspx?" + HttpUtility.JavaScriptStringEncode(Convert.ToString(ViewState["Data"])) + "','hMain" + HttpUtility.JavaScriptStringEncode(SessionManager.GetLoggedinUser?.UserCode) + "');</script>");
                     }
@@ -987,12 +987,12 @@ public partial class NoticeDisplay : FT.BasePage
             {
                 if (Request.QueryString["UserId"] != null)
                 {
-                    strUserID = Convert.ToString(Request.QueryString["UserId"]).Trim();
+                    strUserID = Request.QueryString["UserId"].Trim();
                 }
 
                 if (Request.QueryString["GroupId"] != null)
                 {
-                    strGroupId = Convert.ToString(Request.QueryString["GroupId"]).Trim();
+                    strGroupId = Request.QueryString["GroupId"].Trim();
                 }
             }
             else
@@ -1154,12 +1154,12 @@ public partial class NoticeDisplay : FT.BasePage
             {
                 if (Request.QueryString["UserId"] != null)
                 {
-                    strUserID = Convert.ToString(Request.QueryString["UserId"]).Trim();
+                    strUserID = Request.QueryString["UserId"].Trim();
                 }
 
                 if (Request.QueryString["GroupId"] != null)
                 {
-                    strGroupId = Convert.ToString(Request.QueryString["GroupId"]).Trim();
+                    strGroupId = Request.QueryString["GroupId"].Trim();
                 }
             }
             else
@@ -1185,9 +1185,9 @@ public partial class NoticeDisplay : FT.BasePage
             AddedumNotice objRejectNotice = new AddedumNotice();
             objRejectNotice.UserId = strUserID;
             objRejectNotice.GroupID = strGroupId;
-            objRejectNotice.NoticeID = Convert.ToInt32(objAddendum.NoticeID);
+            objRejectNotice.NoticeID = objAddendum.NoticeID;
             objRejectNotice.AcceptOrRejectStatus = 0;
-            objRejectNotice.ClientIPAddress = hidClientIP.Value.ToString();
+            objRejectNotice.ClientIPAddress = hidClientIP.Value;
             objRejectNotice.FromProduct = nProductId;
             objRejectNotice.SaveNoticeStatusDetails();
             if (IsMobileRequest && hidAcceptOrReject.Value == "1")
