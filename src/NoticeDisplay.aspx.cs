@@ -271,9 +271,7 @@ public partial class NoticeDisplay : FT.BasePage
                     //Remove the rejected notices from Notices list
                     if (ViewState["RejectedNotices"] != null)
                     {
-                        List<int> lstRejectedListID = new List<int>();
-
-                        lstRejectedListID = (List<int>)ViewState["RejectedNotices"];
+                        List<int> lstRejectedListID = (List<int>)ViewState["RejectedNotices"];
 
                         //Remove rejected notices from lslNotices
                         if (lstRejectedListID.Count > 0)
@@ -301,9 +299,7 @@ public partial class NoticeDisplay : FT.BasePage
                     //Added v2
                     if (ViewState["AccepteNotices"] != null)
                     {
-                        List<int> lstAcceptedListID = new List<int>();
-
-                        lstAcceptedListID = (List<int>)ViewState["AccepteNotices"];
+                        List<int> lstAcceptedListID = (List<int>)ViewState["AccepteNotices"];
 
                         //Remove Accepted notices from lslNotices
                         if (lstAcceptedListID.Count > 0)
@@ -364,14 +360,6 @@ public partial class NoticeDisplay : FT.BasePage
                         strLogOffMessageList = string.Join("|", LstlogOffMessageListArray.ToArray());
 
                         intArrLength = strNotice.Split('|').Length;
-                        strNoticeArray = new string[intArrLength];
-                        strNoticeIDArray = new string[intArrLength];
-                        strNoticeTitleArray = new string[intArrLength];
-                        strActionOnRejectedListArray = new string[intArrLength];
-                        strShowChkBoxListArray = new string[intArrLength];
-                        strChkBoxLabelListArray = new string[intArrLength];
-                        strLogOffMessageListArray = new string[intArrLength];
-
 
                         strNoticeArray = strNotice.Split('|');
                         strNoticeIDArray = strNoticeID.Split('|');
@@ -1036,8 +1024,7 @@ public partial class NoticeDisplay : FT.BasePage
             Page.ClientScript.RegisterStartupScript(GetType(), "NoticeDisplay.aspx", "sendResponse();", true);
             if (ViewState["AccepteNotices"] != null)
             {
-                List<string> lstAcceptedNotices = new List<string>();
-                lstAcceptedNotices = (List<string>)ViewState["AccepteNotices"];
+                List<string> lstAcceptedNotices = (List<string>)ViewState["AccepteNotices"];
                 lstAcceptedNotices.Add(Convert.ToString(objAddendum.NoticeID));
                 ViewState["AccepteNotices"] = lstAcceptedNotices;
             }
@@ -1059,10 +1046,8 @@ public partial class NoticeDisplay : FT.BasePage
     public FT.GenericBL.GenericResponse SaveNoticeStatusDetails(string Mode, string UserId, string GroupID, int _intNoticeID, string strClientIPAddress)
     {
         FT.GenericBL.GenericResponse objGenResp = new FT.GenericBL.GenericResponse();
-        Database db;
-        db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-        string ErrCode = string.Empty;
-        ErrCode =(string) db.ExecuteScalar("stp_NoticeStatus", "A", UserId, GroupID, _intNoticeID, strClientIPAddress, string.Empty, 1, nProductId);
+        Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+        string ErrCode = (string)db.ExecuteScalar("stp_NoticeStatus", "A", UserId, GroupID, _intNoticeID, strClientIPAddress, string.Empty, 1, nProductId);
 
         objGenResp.Messages = new List<string>();
 
@@ -1215,8 +1200,7 @@ public partial class NoticeDisplay : FT.BasePage
             Page.ClientScript.RegisterStartupScript(GetType(), "NoticeDisplay.aspx", "sendResponse();", true);
             if (ViewState["RejectedNotices"] != null)
             {
-                List<string> lstRejectedNotices = new List<string>();
-                lstRejectedNotices = (List<string>)ViewState["RejectedNotices"];
+                List<string> lstRejectedNotices = (List<string>)ViewState["RejectedNotices"];
                 lstRejectedNotices.Add(Convert.ToString(objAddendum.NoticeID));
                 ViewState["RejectedNotices"] = lstRejectedNotices;
             }
